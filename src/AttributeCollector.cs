@@ -94,7 +94,7 @@ namespace Belmeto.CommandLine
             {
                 var opt = o.Value;
                 // Names that start with a NUL character are shown as {remain:rest}.
-                var name = opt.Name.StartsWith("\0") ? "{remain:" + opt.Name.Substring(1) + "}" : opt.Name;
+                var name = opt.Name.StartsWith('\0') ? "{remain:" + opt.Name.Substring(1) + "}" : opt.Name;
                 var str1 = String.Format("Name={0}, IsAlias={1}, IsRemaininigOption={2}, AcceptsValue={3}, HasDefaultValue={4},",
                                          name, opt.IsAlias, opt.IsRemainingOption, opt.AcceptsValue, opt.HasDefaultValue) +
                             String.Format("\n\t\tDescription={0}, MinOccurs={1}, MaxOccurs={2}, MinValue={3}, MaxValue={4}, IsBooleanType={5}, ",
@@ -278,10 +278,10 @@ namespace Belmeto.CommandLine
             var autorunTypes = GetAutorunTypes(applicationAssembly);
             foreach (var user in autorunTypes)
             {
-                var commandLineAutorunTargetAttribute = user.GetAttributes<CommandLineAutorunTargetAttribute>(true).FirstOrDefault();
+                var commandLineAutorunTargetAttribute = user.GetAttributes<CommandLineAutorunTargetAttribute>(true).FirstOrDefault(a => a.ManagerType == _managerType);
                 // Only target types bound to this exact manager type count; a subclass or base of
                 // it does not match.
-                if (commandLineAutorunTargetAttribute.ManagerType == _managerType)
+                if (commandLineAutorunTargetAttribute != null)
                 {
                     // collect autorun constructors in execution class
                     var execTypesCtors = user

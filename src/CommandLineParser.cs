@@ -804,8 +804,12 @@ namespace Belmeto.CommandLine
                     this.ParserOptions(containsExecutable, containsVerb, dryRun);
                     // Min-occurs is checked before group requirements, so errors are reported in
                     // that order.
-                    this.VerifyMinOccurs();
-                    this.VerifyGroupRequirements();
+                    // A dry run sets no values and so counts none: it skips both.
+                    if (!dryRun)
+                    {
+                        this.VerifyMinOccurs();
+                        this.VerifyGroupRequirements();
+                    }
                     if (this.IsDebugEnabled)
                     {
                         Info.DebugString().Dump("Info: ");

@@ -43,7 +43,8 @@ namespace Belmeto.CommandLine
         public int Compare(string x, string y)
         {
             // Null is allowed here and sorts before any string; two nulls compare equal.
-            return String.Compare(x, y, !IsCaseSensitive, CultureInfo.CurrentUICulture);
+            // Ordinal, since a culture ignores the NUL that starts a remaining option's name.
+            return String.Compare(x, y, IsCaseSensitive ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase);
         }
 
         #endregion
