@@ -110,6 +110,7 @@ namespace Belmeto.CommandLine.Tests
             Assert.Contains("Start Parsing: app -v", output);
             Assert.Contains("OptionName: OptionNameToken: -v", output);
             Assert.Contains("Info: Manager: " + typeof(DebugManager).FullName, output);
+            Assert.Contains("Name=v, IsAlias=False", output);
         }
     }
 }
