@@ -473,6 +473,10 @@ namespace Belmeto.CommandLine
                 }
                 return true;
             }
+            catch (ParseException)
+            {
+                return false;
+            }
             finally
             {
                 lexer.LoadState(state);
@@ -492,14 +496,20 @@ namespace Belmeto.CommandLine
                     Lexer lexer = new Lexer(sr, this.Settings.EscapeCharacters, this.Settings.Quotations, this.Settings.AssignmentCharacters);
                     "Tokenized result:".Dump(null);
                     Token token;
-                    do
+                    try
                     {
-                        token = lexer.GetNextToken();
-                        if (token != null)
+                        do
                         {
-                            token.Dump("\t");
-                        }
-                    } while (token != null);
+                            token = lexer.GetNextToken();
+                            if (token != null)
+                            {
+                                token.Dump("\t");
+                            }
+                        } while (token != null);
+                    }
+                    catch (ParseException)
+                    {
+                    }
                 }
             }
         }
@@ -853,7 +863,7 @@ namespace Belmeto.CommandLine
                     var verb = SupportedVerbs.FirstOrDefault(va => this.CheckVerb(va, this.CurrentLexer, containsExecutable));
                     if (verb == null)
                     {
-                        var token = this.CurrentLexer.GetNextToken();
+                        var token = this.GetNextToken();
                         if (token != null)
                             AddParsedToken(token, "Verb");
                         if(token==null)

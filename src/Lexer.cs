@@ -36,9 +36,9 @@ namespace Belmeto.CommandLine
 
         /// <summary>
         /// Gets or sets the option styles that are read as options; with none, everything is a
-        /// value.
+        /// value. A new lexer reads the default styles of <see cref="CommandLineManagerAttribute"/>.
         /// </summary>
-        public OptionStyles EnabledOptionStyles { get; set; }
+        public OptionStyles EnabledOptionStyles { get; set; } = OptionStyles.Windows | OptionStyles.ShortUnix | OptionStyles.LongUnix;
 
         /// <summary>
         /// A lexer with the same settings and styles that reads this lexer's input from its start

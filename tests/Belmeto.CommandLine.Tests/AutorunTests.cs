@@ -123,6 +123,7 @@ namespace Belmeto.CommandLine.Tests
         [Theory]
         [InlineData("fly")]
         [InlineData("")]
+        [InlineData("\"push")]
         public void Autorun_UnknownOrMissingVerb_PrintsTheCommandList(string line)
         {
             CommandLineAutorun autorun = null;

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using Xunit;
 
@@ -31,9 +32,8 @@ namespace Belmeto.CommandLine.Tests
         }
 
         [CommandLineManager(IsDebugEnabled = true)]
-        public class DebugManager
+        public class DebugManager : StylesManager
         {
-            [CommandLineOption(Name = "v")] public bool V;
         }
 
         [Fact]
@@ -77,18 +77,21 @@ namespace Belmeto.CommandLine.Tests
         }
 
         [Theory]
-        [InlineData("-v - --count 2", "Empty option name")]
-        [InlineData("-v --count 2 \"unclosed", "Missing closing quote")]
-        public void Parse_LexerError_IsReportedAndTheRestStillParses(string line, string message)
+        [InlineData(typeof(StylesManager), "-v - --count 2", "Empty option name")]
+        [InlineData(typeof(StylesManager), "-v --count 2 \"unclosed", "Missing closing quote")]
+        [InlineData(typeof(DebugManager), "-v --count 2 \"unclosed", "Missing closing quote")]
+        [InlineData(typeof(AutorunTests.RemoteAddManager), "remote \"my name", "Verb not found")]
+        public void Parse_LexerError_IsReportedAndTheRestStillParses(Type managerType, string line, string message)
         {
-            var manager = new StylesManager();
+            var manager = Activator.CreateInstance(managerType);
             var parser = new CommandLineParser(manager);
 
-            parser.Parse(line, false);
+            ConsoleCapture.Run(() => parser.Parse(line, false));
 
             Assert.True(parser.HasErrors);
             Assert.Contains(message, parser.UsageInfo.ToString(78, true));
-            Assert.Equal((true, 2), (manager.V, manager.Count));
+            if (manager is StylesManager styles)
+                Assert.Equal((true, 2), (styles.V, styles.Count));
         }
 
         [Fact]
@@ -108,6 +111,7 @@ namespace Belmeto.CommandLine.Tests
             var output = ConsoleCapture.Run(() => new CommandLineParser(new DebugManager()).Parse("app -v"));
 
             Assert.Contains("Start Parsing: app -v", output);
+            Assert.Contains("\tOptionNameToken: -v", output);
             Assert.Contains("OptionName: OptionNameToken: -v", output);
             Assert.Contains("Info: Manager: " + typeof(DebugManager).FullName, output);
             Assert.Contains("Name=v, IsAlias=False", output);
