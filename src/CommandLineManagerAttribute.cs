@@ -8,6 +8,9 @@ namespace Belmeto.CommandLine
     [AttributeUsage(AttributeTargets.Class)]
     public sealed class CommandLineManagerAttribute : Attribute
     {
+        /// <summary>The option styles of a manager that sets none, and of a new lexer.</summary>
+        internal const OptionStyles DefaultEnabledOptionStyles = OptionStyles.Windows | OptionStyles.ShortUnix | OptionStyles.LongUnix;
+
         private bool _isDebugEnabled;
 
         /// <summary>
@@ -20,7 +23,7 @@ namespace Belmeto.CommandLine
         /// Gets or sets the option styles that the command line may use. Windows, ShortUnix and
         /// LongUnix by default.
         /// </summary>
-        public OptionStyles EnabledOptionStyles { get; set; } = OptionStyles.Windows | OptionStyles.ShortUnix | OptionStyles.LongUnix;
+        public OptionStyles EnabledOptionStyles { get; set; } = DefaultEnabledOptionStyles;
 
         /// <summary>
         /// Gets or sets a value indicating whether option names and verbs are case sensitive.

@@ -38,7 +38,7 @@ namespace Belmeto.CommandLine
         /// Gets or sets the option styles that are read as options; with none, everything is a
         /// value. A new lexer reads the default styles of <see cref="CommandLineManagerAttribute"/>.
         /// </summary>
-        public OptionStyles EnabledOptionStyles { get; set; } = OptionStyles.Windows | OptionStyles.ShortUnix | OptionStyles.LongUnix;
+        public OptionStyles EnabledOptionStyles { get; set; } = CommandLineManagerAttribute.DefaultEnabledOptionStyles;
 
         /// <summary>
         /// A lexer with the same settings and styles that reads this lexer's input from its start
