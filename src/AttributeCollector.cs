@@ -236,13 +236,12 @@ namespace Belmeto.CommandLine
             _managerType = optionManager.GetType();
             _classAttributes = _managerType.GetCustomAttributes(true);
 
-            _prohibitions = new Dictionary<string, SortedSet<string>>(OptionNameComparer);
-
             // Order matters. The manager attribute sets OptionNameComparer, which the group set
             // and the Options dictionary use. Groups must exist before options, since each Option
             // receives OptionGroups. Prohibitions are resolved only once every option and alias is
             // registered.
             CollectManagerAttribute();
+            _prohibitions = new Dictionary<string, SortedSet<string>>(OptionNameComparer);
             CollectAutoRunMethods();
             CollectValidationMethods();
             CollectOptionGroupAttribute();

@@ -66,9 +66,9 @@ namespace Belmeto.CommandLine
             else
                 this.IsDebugEnabled = DebugParser;
             this.CommandLineManagerAttribute = man;
-            // A case-sensitive manager compares verbs with the current culture; otherwise case is
-            // ignored.
-            this.ComparisonType = this.ManagerAttribute.IsCaseSensitive ? StringComparison.CurrentCulture : StringComparison.CurrentCultureIgnoreCase;
+            // Verbs are compared ordinally, whatever the culture. A case-sensitive manager keeps case;
+            // otherwise case is ignored.
+            this.ComparisonType = this.ManagerAttribute.IsCaseSensitive ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase;
             
             this._verbs = AttributeCollector.GetCommandLineManagerVerbs(optionManager);
             // Verb handling is on by default only when the manager defines at least one verb.

@@ -148,14 +148,14 @@ namespace Belmeto.CommandLine
             /// <param name="x">The <see cref="CommandLineVerbAttribute"/> instance to compare.</param>
             /// <param name="y">The <see cref="CommandLineVerbAttribute"/> instance to compare with.</param>
             /// <returns>true if the specified objects are equal; otherwise, false.</returns>
-            public bool Equals(CommandLineVerbAttribute x, CommandLineVerbAttribute y) => string.Equals(x.FullVerb, y.FullVerb, StringComparison.CurrentCultureIgnoreCase);
+            public bool Equals(CommandLineVerbAttribute x, CommandLineVerbAttribute y) => string.Equals(x.FullVerb, y.FullVerb, StringComparison.OrdinalIgnoreCase);
 
             /// <summary>
             /// Returns a hash code for the specified object.
             /// </summary>
             /// <param name="obj">The <see cref="CommandLineVerbAttribute"/> for which a hash code is to be returned.</param>
             /// <returns>A hash code for the specified object.</returns>
-            public int GetHashCode(CommandLineVerbAttribute obj) => StringComparer.CurrentCultureIgnoreCase.GetHashCode(obj.FullVerb);
+            public int GetHashCode(CommandLineVerbAttribute obj) => StringComparer.OrdinalIgnoreCase.GetHashCode(obj.FullVerb);
         }
         #endregion
     }

@@ -78,7 +78,7 @@ namespace Belmeto.CommandLine
             if (obj == null)
                 throw new ArgumentNullException("obj");
             if (!IsCaseSensitive)
-                return obj.ToUpper(System.Globalization.CultureInfo.CurrentUICulture).GetHashCode();
+                return StringComparer.OrdinalIgnoreCase.GetHashCode(obj);
             return obj.GetHashCode();
         }
 
