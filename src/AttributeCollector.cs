@@ -95,7 +95,7 @@ namespace Belmeto.CommandLine
                 var opt = o.Value;
                 // Names that start with a NUL character are shown as {remain:rest}.
                 var name = opt.Name.StartsWith('\0') ? "{remain:" + opt.Name.Substring(1) + "}" : opt.Name;
-                var str1 = String.Format("Name={0}, IsAlias={1}, IsRemaininigOption={2}, AcceptsValue={3}, HasDefaultValue={4},",
+                var details = String.Format("Name={0}, IsAlias={1}, IsRemaininigOption={2}, AcceptsValue={3}, HasDefaultValue={4},",
                                          name, opt.IsAlias, opt.IsRemainingOption, opt.AcceptsValue, opt.HasDefaultValue) +
                             String.Format("\n\t\tDescription={0}, MinOccurs={1}, MaxOccurs={2}, MinValue={3}, MaxValue={4}, IsBooleanType={5}, ",
                                           opt.Description, opt.MinOccurs, opt.MaxOccurs, opt.MinValue, opt.MaxValue, opt.IsBooleanType) +
@@ -103,7 +103,7 @@ namespace Belmeto.CommandLine
                                           opt.IsNumericalType, opt.IsIntegralType, opt.IsDecimalType, opt.IsFloatingPointType) +
                             String.Format("\n\t\tUsageCount: {0}",
                                           opt.SetCount);
-                res.AppendLine(String.Format("{0}: {1} ", opt.GetType().Name, str1));
+                res.AppendLine(String.Format("{0}: {1} ", opt.GetType().Name, details));
             }
 
             res.AppendLine(String.Format("RemainOptions: {0}", RemainOptions.Length));
@@ -275,15 +275,15 @@ namespace Belmeto.CommandLine
             Type autorunTargetType = null;
 
             var autorunTypes = GetAutorunTypes(applicationAssembly);
-            foreach (var user in autorunTypes)
+            foreach (var autorunType in autorunTypes)
             {
-                var commandLineAutorunTargetAttribute = user.GetAttributes<CommandLineAutorunTargetAttribute>(true).FirstOrDefault(a => a.ManagerType == _managerType);
+                var commandLineAutorunTargetAttribute = autorunType.GetAttributes<CommandLineAutorunTargetAttribute>(true).FirstOrDefault(a => a.ManagerType == _managerType);
                 // Only target types bound to this exact manager type count; a subclass or base of
                 // it does not match.
                 if (commandLineAutorunTargetAttribute != null)
                 {
                     // collect autorun constructors in execution class
-                    var execTypesCtors = user
+                    var execTypesCtors = autorunType
                         .GetConstructors()
                         .Where(IsAutorunMethod)
                         .ToArray();
@@ -293,20 +293,20 @@ namespace Belmeto.CommandLine
                         // stays null if the manager itself has one. More than one is rejected
                         // below anyway.
                         if (!autorunMethods.Any())
-                            autorunTargetType = user;
+                            autorunTargetType = autorunType;
 
                         autorunMethods.AddRange(execTypesCtors);
                     }
 
                     // collect autorun methods in execution class
-                    var execTypesMethods = user
+                    var execTypesMethods = autorunType
                         .GetMethods()
                         .Where(IsAutorunMethod)
                         .ToArray();
                     if (execTypesMethods.Any())
                     {
                         if (!autorunMethods.Any())
-                            autorunTargetType = user;
+                            autorunTargetType = autorunType;
 
                         autorunMethods.AddRange(execTypesMethods);
                     }

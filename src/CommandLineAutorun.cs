@@ -428,10 +428,10 @@ namespace Belmeto.CommandLine
                 throw new ParseException(string.Format("Ambigous managers found ({0}) for for command line: ", typeString) + commandLine);
             }
 
-            var manager2Parse = managersFound.First();
-            if (IsDebug) Log.Debug($"Parse {manager2Parse.GetType().FullName}...");
-            ManagerObject = manager2Parse;
-            Parser = new CommandLineParser(manager2Parse, settings);
+            var managerToParse = managersFound.First();
+            if (IsDebug) Log.Debug($"Parse {managerToParse.GetType().FullName}...");
+            ManagerObject = managerToParse;
+            Parser = new CommandLineParser(managerToParse, settings);
             // The chosen manager is parsed again for real; the dry parses above only picked it.
             Parser.Parse(commandLine, containsExecutable);
 

@@ -25,7 +25,7 @@ namespace Belmeto.CommandLine
         // ReSharper disable once FieldCanBeMadeReadOnly.Global
         public static bool DebugParser = false;
 
-        private readonly CommandLineManagerAttribute CommandLineManagerAttribute;
+        private readonly CommandLineManagerAttribute _managerAttribute;
         private readonly object _manager;
         private readonly ParserSettings _settings;
         private readonly CommandLineVerbAttribute[] _verbs;
@@ -65,7 +65,7 @@ namespace Belmeto.CommandLine
                 this.IsDebugEnabled = man.IsDebugEnabled;
             else
                 this.IsDebugEnabled = DebugParser;
-            this.CommandLineManagerAttribute = man;
+            this._managerAttribute = man;
             // Verbs are compared ordinally, whatever the culture. A case-sensitive manager keeps case;
             // otherwise case is ignored.
             this.ComparisonType = this.ManagerAttribute.IsCaseSensitive ? StringComparison.Ordinal : StringComparison.OrdinalIgnoreCase;
@@ -114,7 +114,7 @@ namespace Belmeto.CommandLine
         /// </summary>
         public CommandLineManagerAttribute ManagerAttribute
         {
-            get { return CommandLineManagerAttribute; }
+            get { return _managerAttribute; }
         }
 
         /// <summary>
@@ -578,14 +578,14 @@ namespace Belmeto.CommandLine
             // A prohibited option is rejected as soon as any option that prohibits it has been
             // set. Its value, either "=value" or a bare value the option accepts, is skipped so it
             // is not later treated as a remaining argument.
-            foreach (Option invalidbyOption in option.ProhibitedBy)
+            foreach (Option prohibitingOption in option.ProhibitedBy)
             {
-                if (invalidbyOption.SetCount > 0)
+                if (prohibitingOption.SetCount > 0)
                 {
                     this.Errors.ReportOptionError(
                         ParseErrorCodes.OptionProhibited, optionNameToken?.Text,
                         CommandLineStrings.Option0MayNotBeSpecifiedTogetherWithOption1, option.DisplayName,
-                        invalidbyOption.DisplayName);
+                        prohibitingOption.DisplayName);
 
                     // Skip any value associated witht the option
                     if (LA1?.TokenType == Token.TokenTypes.AssignmentToken)
@@ -731,12 +731,12 @@ namespace Belmeto.CommandLine
                 }
                 catch (InvalidEnumerationValueException)
                 {   
-                    Option dOption = option.DefiningOption;
+                    Option definingOption = option.DefiningOption;
                     StringBuilder sb = new StringBuilder();
                     // Builds the allowed-value list for the message. For values a, b and c this
                     // gives "\"a\", \"b\", " followed by LastItemOfExclusiveList formatted with c.
                     // A single value yields only the last-item form.
-                    using (IEnumerator<string> it = dOption.ValidEnumerationValues.GetEnumerator())
+                    using (IEnumerator<string> it = definingOption.ValidEnumerationValues.GetEnumerator())
                     {
                         bool hasNext = it.MoveNext();
                         while (hasNext)
@@ -757,21 +757,21 @@ namespace Belmeto.CommandLine
                             valueToken.Value, option.DisplayName, sb.ToString());
                     }
                 }
-                catch (InvalidOptionValueException and)
+                catch (InvalidOptionValueException ex)
                 {
                     // The message holds the default text, the exception message, or both joined by
                     // "; ", depending on InlcudeDefaultMessage and whether the message is empty.
                     StringBuilder sb = new StringBuilder();
-                    if (and.InlcudeDefaultMessage)
+                    if (ex.InlcudeDefaultMessage)
                     {
                         sb.Append(string.Format(CultureInfo.CurrentUICulture, "The value \"{0}\" is not valid for option \"{1}\"", valueToken.Value,
                             option.DisplayName));
                     }
-                    if(!string.IsNullOrEmpty(and.Message))
+                    if(!string.IsNullOrEmpty(ex.Message))
                     {
-                        if (and.InlcudeDefaultMessage)
+                        if (ex.InlcudeDefaultMessage)
                             sb.Append("; ");
-                        sb.Append(and.Message);
+                        sb.Append(ex.Message);
                     }
                     Errors.ReportOptionError(ParseErrorCodes.InvalidValue, option.DisplayName, sb.ToString());
                 }
@@ -811,7 +811,7 @@ namespace Belmeto.CommandLine
                     // This reads Info, which creates _info. VerifyMinOccurs relies on that,
                     // because it uses _info directly.
                     CurrentLexer.EnabledOptionStyles = Info.ManagerAttribute.EnabledOptionStyles;
-                    this.ParserOptions(containsExecutable, containsVerb, dryRun);
+                    this.ParseOptions(containsExecutable, containsVerb, dryRun);
                     // Min-occurs is checked before group requirements, so errors are reported in
                     // that order.
                     // A dry run sets no values and so counts none: it skips both.
@@ -835,7 +835,7 @@ namespace Belmeto.CommandLine
             }
         }
 
-        private void ParserOptions(bool containsExecutable, bool containsVerb, bool dryRun)
+        private void ParseOptions(bool containsExecutable, bool containsVerb, bool dryRun)
         {
             //'Parse the first value on the command line; This is the name of the
             //'executable.
