@@ -363,8 +363,6 @@ namespace Belmeto.CommandLine
 
         private void CollectValidationMethods()
         {
-            var applicationAssembly = _optionManager.GetType().Assembly;
-
             var validationMethods = new List<MethodBase>();
 
             // collect validation methods of manager type

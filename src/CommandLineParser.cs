@@ -877,8 +877,7 @@ namespace Belmeto.CommandLine
                     }
                     ActualVerbAttribute = verb;
                     var list = new List<string>();
-                    int fCount = this.ActualVerbAttribute.VerbCount;
-                    for (int i = 0; i < fCount; i++)
+                    for (int i = 0; i < this.ActualVerbAttribute.VerbCount; i++)
                     {
                         // The cast relies on CheckVerb having just found VerbCount value tokens at
                         // this position.
