@@ -760,16 +760,16 @@ namespace Belmeto.CommandLine
                 catch (InvalidOptionValueException ex)
                 {
                     // The message holds the default text, the exception message, or both joined by
-                    // "; ", depending on InlcudeDefaultMessage and whether the message is empty.
+                    // "; ", depending on IncludeDefaultMessage and whether the message is empty.
                     StringBuilder sb = new StringBuilder();
-                    if (ex.InlcudeDefaultMessage)
+                    if (ex.IncludeDefaultMessage)
                     {
                         sb.Append(string.Format(CultureInfo.CurrentUICulture, "The value \"{0}\" is not valid for option \"{1}\"", valueToken.Value,
                             option.DisplayName));
                     }
                     if(!string.IsNullOrEmpty(ex.Message))
                     {
-                        if (ex.InlcudeDefaultMessage)
+                        if (ex.IncludeDefaultMessage)
                             sb.Append("; ");
                         sb.Append(ex.Message);
                     }

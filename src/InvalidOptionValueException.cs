@@ -10,14 +10,14 @@ namespace Belmeto.CommandLine
     {
         /// <summary>Initializes a new instance of the <see cref="InvalidOptionValueException"/> class.</summary>
         /// <param name="message">Why the value is refused.</param>
-        /// <param name="inlcudeDefaultMessage">Whether the report starts with the parser's own "value is not valid" text.</param>
-        public InvalidOptionValueException(string message, bool inlcudeDefaultMessage = true)
+        /// <param name="includeDefaultMessage">Whether the report starts with the parser's own "value is not valid" text.</param>
+        public InvalidOptionValueException(string message, bool includeDefaultMessage = true)
             : base(message)
         {
-            InlcudeDefaultMessage = inlcudeDefaultMessage;
+            IncludeDefaultMessage = includeDefaultMessage;
         }
 
         /// <summary>Gets a value indicating whether the report starts with the parser's own text.</summary>
-        public bool InlcudeDefaultMessage { get; }
+        public bool IncludeDefaultMessage { get; }
     }
 }
