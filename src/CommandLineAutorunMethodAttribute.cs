@@ -7,7 +7,7 @@ namespace Belmeto.CommandLine
     /// </summary>
     /// <remarks>
     /// Defines a method or constructor to be an autorun method. Which means
-    /// that this method is called before the commandline is parsed.
+    /// that this method is called after the commandline is parsed without errors.
     /// </remarks>
     [AttributeUsage(AttributeTargets.Constructor | AttributeTargets.Method, Inherited = false)]
     public sealed class CommandLineAutorunMethodAttribute : Attribute

@@ -3,8 +3,8 @@ namespace Belmeto.CommandLine
     using System;
 
     /// <summary>
-    /// Identifies <see cref="ICommandLineManager"/> types that are targets for
-    /// one or more <see cref="CommandlineAutorun"/> attributes.
+    /// Identifies types that are targets for
+    /// one or more <see cref="CommandLineAutorunMethodAttribute"/> attributes.
     /// </summary>
     [AttributeUsage(AttributeTargets.Class, AllowMultiple = true)]
     public sealed class CommandLineAutorunTargetAttribute : Attribute

@@ -4,12 +4,12 @@ namespace Belmeto.CommandLine
 
     /// <summary>
     /// Defines an option group and the settings required or suggested for the
-    /// linked <see cref="CommandLineAttribute"/>s.
+    /// linked <see cref="CommandLineOptionAttribute"/>s.
     /// </summary>
     /// <remarks>
-    /// Collect related <see cref="CommandLineAttribute"/>s into a group, and mark it as
+    /// Collect related <see cref="CommandLineOptionAttribute"/>s into a group, and mark it as
     /// required or suggested using this attribute. Assign the group's <see cref="Id"/>
-    /// property to the <see cref="CommandLineAttribute.OptionGroupId"/> properties in this group.
+    /// property to the <see cref="CommandLineOptionAttribute.GroupId"/> properties in this group.
     /// </remarks>
     [AttributeUsage(AttributeTargets.Class, Inherited = false, AllowMultiple = true)]
     public sealed class CommandLineOptionGroupAttribute : Attribute
@@ -19,7 +19,7 @@ namespace Belmeto.CommandLine
         public CommandLineOptionGroupAttribute(string id)
         {
             // The id is stored unchecked, so null or empty is kept as given. Options join the
-            // group when their OptionGroupId matches this value. Several groups may be declared on
+            // group when their GroupId matches this value. Several groups may be declared on
             // one class. If Require is never set it holds the zero value of
             // OptionGroupRequirement. RequireExplicitAssignment uses null to mean unset, apart
             // from an explicit false. OptionGroup takes a plain bool, so null must be resolved
@@ -44,7 +44,7 @@ namespace Belmeto.CommandLine
 
         /// <summary>
         /// Gets or sets the group requirement value. This indicates the required number of
-        /// options that must be supplied for each <see cref="CommandLineAttribute"/> in this group.
+        /// options that must be supplied for each <see cref="CommandLineOptionAttribute"/> in this group.
         /// </summary>
         /// <value>The require.</value>
         public OptionGroupRequirement Require { get; set; }
@@ -52,7 +52,7 @@ namespace Belmeto.CommandLine
         /// <summary>Gets or sets a value indicating whether this option group requires an explicit assignment.</summary>
         /// <remarks>
         /// Normally, the capturer is used to selectively collect primary values for a
-        /// supplied <see cref="CommandLineAttribute"/>. This requires that the value be explicitly
+        /// supplied <see cref="CommandLineOptionAttribute"/>. This requires that the value be explicitly
         /// tied to its option. This is true for everything except non-standard options
         /// such as htpassword.
         /// </remarks>

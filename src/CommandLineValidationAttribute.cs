@@ -6,8 +6,8 @@ namespace Belmeto.CommandLine
     /// </summary>
     /// <remarks>
     /// This defines a command line validate method. Methods with this attribute
-    /// are defined in a CommandLineParser derived class. These methods are called before
-    /// parsing and check for missing required options in the OptionGroups. It is quite
+    /// are defined in the manager class. These methods are called after a
+    /// parse without errors and check for missing required options in the OptionGroups. It is quite
     /// flexible so these functions can be and maybe should be used to implement more advanced
     /// validation routines.
     /// <para>

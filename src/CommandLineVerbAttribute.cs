@@ -9,8 +9,8 @@ namespace Belmeto.CommandLine
     /// This defines a verb used for CommandLine Parsing.
     /// </summary>
     /// <remarks>
-    /// This should be defined as an attribute on a <see cref="CommandLineParser{T}"/> derived
-    /// object or a <see cref="CommandLineOptions"/> object in order to control the type of
+    /// This should be defined as an attribute on a manager class, one with the
+    /// <see cref="CommandLineManagerAttribute"/>, in order to control the type of
     /// commandline this CommandLineParser should accept.
     /// </remarks>
     /// <example>

@@ -7,8 +7,8 @@ namespace Belmeto.CommandLine
     /// Defines an option group registered with another object as context.
     /// </summary>
     /// <remarks>
-    /// The configured instance of this class, is exposed to the <see cref="CommandLineAttribute"/>,
-    /// which injects the <see cref="CommandLineOption"/>s into this instance's <see cref="Options"/>
+    /// The configured instance of this class, is exposed to the <see cref="CommandLineOptionAttribute"/>,
+    /// which injects the <see cref="Option"/>s into this instance's <see cref="Options"/>
     /// property.
     /// </remarks>
     internal class OptionGroup
@@ -50,7 +50,7 @@ namespace Belmeto.CommandLine
         /// <value>The name.</value>
         public string Name { get; set; }
 
-        /// <summary>Gets the collection of <see cref="CommandLineOption"/>s.</summary>
+        /// <summary>Gets the collection of <see cref="Option"/>s.</summary>
         /// <value>The options.</value>
         public IDictionary<string, Option> Options { get; }
 
